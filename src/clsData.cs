@@ -438,6 +438,7 @@ namespace IServer
 		public void OpenLog()
 		{
 			oStreamWriter = new StreamWriter("query.log", true);	
+			oStreamWriter.AutoFlush = true;
 		}
 		
 		#region Servised Methods
