@@ -77,9 +77,15 @@ namespace System.Data.OleDb
 			return command;
 		}
 
+		/// <summary>
+		/// The rows are read in full before it returns, so that a procedure's changes are committed
+		/// then, as on SQL Server; the connection stays open until the reader is closed.
+		/// </summary>
 		public OleDbDataReader ExecuteReader()
 		{
-			return new OleDbDataReader(Build().ExecuteReader(CommandBehavior.CloseConnection));
+			DataTable rows = new DataTable();
+			new NpgsqlDataAdapter(Build()).Fill(rows);
+			return new OleDbDataReader(rows.CreateDataReader(), Connection);
 		}
 
 		/// <summary>
@@ -156,24 +162,27 @@ namespace System.Data.OleDb
 	/// </summary>
 	public class OleDbDataReader
 	{
-		private NpgsqlDataReader npgsqlDataReader;
+		private DataTableReader rows;
+		private OleDbConnection connection;
 
-		internal OleDbDataReader(NpgsqlDataReader npgsqlDataReader)
+		internal OleDbDataReader(DataTableReader rows, OleDbConnection connection)
 		{
-			this.npgsqlDataReader = npgsqlDataReader;
+			this.rows = rows;
+			this.connection = connection;
 		}
 
-		public object this[int ordinal] { get { return npgsqlDataReader[ordinal]; } }
-		public object this[string name] { get { return npgsqlDataReader[name]; } }
+		public object this[int ordinal] { get { return rows[ordinal]; } }
+		public object this[string name] { get { return rows[name]; } }
 
 		public bool Read()
 		{
-			return npgsqlDataReader.Read();
+			return rows.Read();
 		}
 
 		public void Close()
 		{
-			npgsqlDataReader.Close();
+			rows.Close();
+			connection.npgsqlConnection.Close();
 		}
 	}
 
