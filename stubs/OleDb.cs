@@ -84,7 +84,7 @@ namespace System.Data.OleDb
 		public OleDbDataReader ExecuteReader()
 		{
 			DataTable rows = new DataTable();
-			new NpgsqlDataAdapter(Build()).Fill(rows);
+			new OleDbDataAdapter(this).Fill(rows);
 			return new OleDbDataReader(rows.CreateDataReader(), Connection);
 		}
 
