@@ -168,9 +168,9 @@ namespace IServer
 				"Uid=" + user + ";" + 	
 				"Pwd=" + password + ";" +
 				"Initial Catalog=Master;";
+			OleDbConnection oOleDbConnection = new OleDbConnection(connStr);
 			try
 			{
-				OleDbConnection oOleDbConnection = new OleDbConnection(connStr);
 				OleDbCommand oOleDbCommand = new System.Data.OleDb.OleDbCommand(SQLInstall, oOleDbConnection);
 				oOleDbCommand.CommandType = CommandType.Text;
 				oOleDbCommand.Connection.Open();
@@ -181,25 +181,30 @@ namespace IServer
 			{
 				throw excep;
 			}
+			finally
+			{
+				oOleDbConnection.Close();
+			}
 		}
 		
 		/// <summary>
-		/// Runs spInit for its side effects. The reader and connection are left open.
+		/// Runs spInit for its side effects, then closes the reader and its connection.
 		/// </summary>
 		public void spInit()
 		{
 			
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-				OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 				OleDbCommand dbCommand = new OleDbCommand("spInit", dbConnection);
 				dbCommand.CommandType = CommandType.StoredProcedure;
 				dbCommand.Connection.Open();
-				OleDbDataReader dbDataReader = dbCommand.ExecuteReader();
-				
+				OleDbDataReader dbDataReader = dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
+				dbDataReader.Close();
 			}
 			catch(Exception excep)
 			{
+				dbConnection.Close();
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " spPrintReport Query : " + Invoice);
 				throw excep;
 			}
@@ -211,9 +216,10 @@ namespace IServer
 		/// </summary>
 		public string SetPrinterServer(string Computer)
 		{
+			OleDbDataReader dbSelectReader = null;
 			try
 			{
-				OleDbDataReader dbSelectReader = spPrinterServer("GET", Computer);
+				dbSelectReader = spPrinterServer("GET", Computer);
 				dbSelectReader.Read();
 				string PrinterServer = dbSelectReader[0].ToString();
 				return PrinterServer + " is already Printer Server";
@@ -221,8 +227,13 @@ namespace IServer
 			catch
 			{
 				OleDbDataReader dbInsertReader = spPrinterServer("SET", Computer);
+				dbInsertReader.Close();
 				return "Computer " + Computer + " is Printer Server!";
 			
+			}
+			finally
+			{
+				if(dbSelectReader != null){dbSelectReader.Close();}
 			}
 			
 		}
@@ -237,6 +248,7 @@ namespace IServer
 			try
 			{
 				OleDbDataReader dbSelectReader = spPrinterServer("SET", Computer);
+				dbSelectReader.Close();
 			}
 			catch
 			{
@@ -249,6 +261,7 @@ namespace IServer
 			try
 			{
 				OleDbDataReader dbSelectReader = spPrinterServer("LET", Computer);
+				dbSelectReader.Close();
 			}
 			catch(Exception excep)
 			{
@@ -259,23 +272,24 @@ namespace IServer
 		
 		/// <summary>
 		/// Every sp* method returns a live reader on its own open connection. The caller must close
-		/// the reader to free the connection.
+		/// the reader to free the connection; on a failure the connection is closed here.
 		/// </summary>
 		public OleDbDataReader spPrinterServer(string Action, string Computer)
 		{
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-				OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 				OleDbCommand dbCommand = new OleDbCommand("spPrinterServer", dbConnection);
 				dbCommand.CommandType = CommandType.StoredProcedure;
 				dbCommand.Connection.Open();
 				dbCommand.Parameters.Add("@ActionPS",SqlDbType.VarChar).Value = Action;
 				dbCommand.Parameters.Add("@Computer",SqlDbType.VarChar).Value = Computer;
-				OleDbDataReader dbDataReader = dbCommand.ExecuteReader();
+				OleDbDataReader dbDataReader = dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
 				return dbDataReader;
 			}
 			catch(Exception excep)
 			{
+				dbConnection.Close();
 				// The log line says spPrintReport for every procedure, so the text does not
 				// identify which call failed.
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " spPrintReport Query : " + Invoice);
@@ -285,19 +299,20 @@ namespace IServer
 
 		public OleDbDataReader spReport(string sp, long BeginTime, long EndTime)
 		{
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-				OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 				OleDbCommand dbCommand = new OleDbCommand(sp, dbConnection);
 				dbCommand.CommandType = CommandType.StoredProcedure;
 				dbCommand.Connection.Open();
 				dbCommand.Parameters.Add("@BeginTime",SqlDbType.BigInt).Value = BeginTime;
 				dbCommand.Parameters.Add("@EndTime",SqlDbType.BigInt).Value = EndTime;
-				OleDbDataReader dbDataReader = dbCommand.ExecuteReader();
+				OleDbDataReader dbDataReader = dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
 				return dbDataReader;
 			}
 			catch(Exception excep)
 			{
+				dbConnection.Close();
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " spPrintReport Query : " + Invoice);
 				throw excep;
 			}
@@ -305,20 +320,21 @@ namespace IServer
 		}
 		public OleDbDataReader spMakeMemberCard(int Client_id, int id_MemberCard, long DT)
 		{
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-				OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 				OleDbCommand dbCommand = new OleDbCommand("spMakeMemberCard", dbConnection);
 				dbCommand.CommandType = CommandType.StoredProcedure;
 				dbCommand.Connection.Open();
 				dbCommand.Parameters.Add("@Client_id",SqlDbType.Int).Value = Client_id;
 				dbCommand.Parameters.Add("@MemberCard_id",SqlDbType.Int).Value = id_MemberCard;
 				dbCommand.Parameters.Add("@BeginTime",SqlDbType.BigInt).Value = DT;
-				OleDbDataReader dbDataReader = dbCommand.ExecuteReader();
+				OleDbDataReader dbDataReader = dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
 				return dbDataReader;
 			}
 			catch(Exception excep)
 			{
+				dbConnection.Close();
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " spPrintReport Query : " + Invoice);
 				throw excep;
 			}
@@ -331,18 +347,19 @@ namespace IServer
 		public OleDbDataReader spMemberInfo(string Invoice)
 		{
 			
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			OleDbCommand dbCommand = new OleDbCommand("spMemberInfo", dbConnection);
 			dbCommand.CommandType = CommandType.StoredProcedure;
 			dbCommand.Connection.Open();
 			dbCommand.Parameters.Add("@Client",SqlDbType.Int).Value = Invoice;
-			OleDbDataReader dbDataReader = dbCommand.ExecuteReader();
+			OleDbDataReader dbDataReader = dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
 			return dbDataReader;
 			}
 			catch(Exception excep)
 			{
+				dbConnection.Close();
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " spMemberInfo Query : " + Invoice);
 				throw excep;
 			}
@@ -350,18 +367,19 @@ namespace IServer
 		public OleDbDataReader spPrintReportClient(string Invoice)
 		{
 			
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-				OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 				OleDbCommand dbCommand = new OleDbCommand("spPrintReportClient", dbConnection);
 				dbCommand.CommandType = CommandType.StoredProcedure;
 				dbCommand.Connection.Open();
 				dbCommand.Parameters.Add("@InvoiceNR",SqlDbType.BigInt).Value = Invoice;
-				OleDbDataReader dbDataReader = dbCommand.ExecuteReader();
+				OleDbDataReader dbDataReader = dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
 				return dbDataReader;
 			}
 			catch(Exception excep)
 			{
+				dbConnection.Close();
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " spPrintReport Query : " + Invoice);
 				throw excep;
 			}
@@ -369,14 +387,14 @@ namespace IServer
 
 
 		/// <summary>
-		/// The whole result is buffered into a DataTable. The connection stays open after Fill,
-		/// because it was opened before the adapter ran.
+		/// The whole result is buffered into a DataTable. The connection was opened before the
+		/// adapter ran, so it is closed here once Fill is done or has failed.
 		/// </summary>
 		public DataTable DataTableOleDb(string Query)
 		{
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-				OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 				OleDbCommand dbCommand = new System.Data.OleDb.OleDbCommand(Query, dbConnection);
 				dbCommand.CommandType = CommandType.Text;
 				dbCommand.Connection.Open();
@@ -390,23 +408,28 @@ namespace IServer
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " Query : " + Query);
 				throw excep;
 			}
+			finally
+			{
+				dbConnection.Close();
+			}
 		}
 
 		public OleDbDataReader ExecuteReaderOleDb(string Query)
 		{
 			
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-				OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 
 				OleDbCommand dbCommand = new OleDbCommand(Query, dbConnection);
 				dbCommand.CommandType = CommandType.Text;
 				dbCommand.Connection.Open();
-				OleDbDataReader dbDataReader = dbCommand.ExecuteReader();
+				OleDbDataReader dbDataReader = dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
 				return dbDataReader;
 			}
 			catch(Exception excep)
 			{
+				dbConnection.Close();
 				// Every failure is written to query.log before it is rethrown, so OpenLog must run
 				// first. Otherwise oStreamWriter is null and the catch itself throws.
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " Query : " + Query);
@@ -417,9 +440,9 @@ namespace IServer
 		public void ExecuteNonQueryOleDb(string Query)
 		{
 			
+			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 			try
 			{
-				OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
 				OleDbCommand dbCommand = new OleDbCommand(Query, dbConnection);
 				dbCommand.CommandType = CommandType.Text;
 				dbCommand.Connection.Open();
@@ -429,6 +452,10 @@ namespace IServer
 			{
 				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " Query : " + Query);
 				throw excep;
+			}
+			finally
+			{
+				dbConnection.Close();
 			}
 		}
 
@@ -790,7 +817,7 @@ namespace IServer
 
 		/// <summary>
 		/// Reads settings as name/value pairs, with column 1 the name and column 2 the value. Only
-		/// PerHour is picked up, and the reader is left open.
+		/// PerHour is picked up, and the reader is closed after.
 		/// </summary>
 		public void SetSettings()
 		{
@@ -804,6 +831,7 @@ namespace IServer
 						break;
 				}
 			}
+			oOleDbDataReader.Close();
 		}
 	}
 }

@@ -1,8 +1,8 @@
 // Stand-in for System.Data.OleDb, Windows' OLE DB to SQL Server, which runs nowhere here. It holds
 // only the members that src/ calls and hands every call on to PostgreSQL through Npgsql. Database
 // names are case-insensitive, Master is postgres, and the schema dbo is searched first, so that
-// dbo.IS_Commands and IS_Commands are one table. Connections are not pooled: one that src/ leaves
-// open stays an open server connection, as on SQL Server.
+// dbo.IS_Commands and IS_Commands are one table. Connections are not pooled: one that is left open
+// stays an open server connection.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Globalization;
@@ -42,6 +42,11 @@ namespace System.Data.OleDb
 		{
 			npgsqlConnection.Open();
 		}
+
+		public void Close()
+		{
+			npgsqlConnection.Close();
+		}
 	}
 
 	public class OleDbCommand : IDisposable
@@ -79,13 +84,14 @@ namespace System.Data.OleDb
 
 		/// <summary>
 		/// The rows are read in full before it returns, so that a procedure's changes are committed
-		/// then, as on SQL Server; the connection stays open until the reader is closed.
+		/// then, as on SQL Server; the connection stays open, and with CloseConnection closing the
+		/// reader closes it.
 		/// </summary>
-		public OleDbDataReader ExecuteReader()
+		public OleDbDataReader ExecuteReader(CommandBehavior behavior)
 		{
 			DataTable rows = new DataTable();
 			new OleDbDataAdapter(this).Fill(rows);
-			return new OleDbDataReader(rows.CreateDataReader(), Connection);
+			return new OleDbDataReader(rows.CreateDataReader(), behavior == CommandBehavior.CloseConnection ? Connection : null);
 		}
 
 		/// <summary>
@@ -158,7 +164,7 @@ namespace System.Data.OleDb
 	}
 
 	/// <summary>
-	/// Close also closes the connection of its command.
+	/// Close also closes the connection of its command, when that was run with CloseConnection.
 	/// </summary>
 	public class OleDbDataReader
 	{
@@ -182,7 +188,10 @@ namespace System.Data.OleDb
 		public void Close()
 		{
 			rows.Close();
-			connection.npgsqlConnection.Close();
+			if(connection != null)
+			{
+				connection.Close();
+			}
 		}
 	}
 

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using IServer;
 using Xunit;
 
@@ -67,6 +68,22 @@ namespace IServer.Tests
 			}
 		}
 
+		/// <summary>
+		/// Runs the calls and checks that they leave no server connection to InterServer open.
+		/// </summary>
+		private void AssertConnectionsClosed(Action calls)
+		{
+			string count = "SELECT count(*) FROM pg_stat_activity WHERE datname = 'interserver'";
+			long before = (long)Table(count).Rows[0][0];
+			calls();
+			// the server process of a closed connection can take a moment to leave pg_stat_activity
+			for(int wait = 0; wait < 20 && (long)Table(count).Rows[0][0] > before; wait++)
+			{
+				Thread.Sleep(100);
+			}
+			Assert.Equal(before, (long)Table(count).Rows[0][0]);
+		}
+
 		[Fact]
 		public void Job1InstallRestoresInterServer()
 		{
@@ -111,6 +128,11 @@ namespace IServer.Tests
 			Assert.Equal(1.75m, reader["Price"]);
 			reader.Close();
 			Assert.Equal("Cola", Table("SELECT DSC_Button FROM IS_Buttons").Rows[0]["DSC_Button"]);
+			AssertConnectionsClosed(() =>
+			{
+				data.DataTableOleDb(data.ButtonsGet());
+				data.ExecuteNonQueryOleDb("UPDATE IS_Buttons SET Price = 1.80 WHERE DSC_Button = 'Cola'");
+			});
 		}
 
 		[Fact]
