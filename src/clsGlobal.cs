@@ -20,9 +20,9 @@ namespace IServer
 			string NR = "";
 			if(String_With_Begin_Number.Trim() != "end")
 			{
-				for(char Character = Convert.ToChar(String_With_Begin_Number.Substring(i,1));
-					Character >= Convert.ToChar("0") && Character <= Convert.ToChar("9");
-					Character = Convert.ToChar(String_With_Begin_Number.Substring(i,1)))
+				for(char Character = String_With_Begin_Number[i];
+					Character >= '0' && Character <= '9';
+					Character = String_With_Begin_Number[i])
 				{
 					NR = NR + Character;
 					i++;
