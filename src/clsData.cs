@@ -344,7 +344,7 @@ namespace IServer
 		/// The parameter is typed Int but gets the string, so the provider converts it. A
 		/// non-numeric value fails when the command executes.
 		/// </summary>
-		public OleDbDataReader spMemberInfo(string Invoice)
+		public OleDbDataReader spMemberInfo(string Client_id)
 		{
 			
 			OleDbConnection dbConnection = new OleDbConnection(ConnStrOleDb());
@@ -353,14 +353,14 @@ namespace IServer
 			OleDbCommand dbCommand = new OleDbCommand("spMemberInfo", dbConnection);
 			dbCommand.CommandType = CommandType.StoredProcedure;
 			dbCommand.Connection.Open();
-			dbCommand.Parameters.Add("@Client",SqlDbType.Int).Value = Invoice;
+			dbCommand.Parameters.Add("@Client",SqlDbType.Int).Value = Client_id;
 			OleDbDataReader dbDataReader = dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
 			return dbDataReader;
 			}
 			catch(Exception excep)
 			{
 				dbConnection.Close();
-				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " spMemberInfo Query : " + Invoice);
+				oStreamWriter.WriteLine(DateTime.Now.ToLongDateString() + excep.Message + " spMemberInfo Query : " + Client_id);
 				throw excep;
 			}
 		}
