@@ -85,7 +85,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job1InstallRestoresInterServer()
+		public void InstallRestoresInterServer()
 		{
 			data.Install(AppContext.BaseDirectory);
 			Assert.True(Directory.Exists(AppContext.BaseDirectory + "SQLDATA"));
@@ -94,7 +94,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job2StartUpOpensTheBarAndReadsSettings()
+		public void StartUpOpensTheBarAndReadsSettings()
 		{
 			data.ExecuteNonQueryOleDb("UPDATE IS_OnlineTime SET Status = 1 WHERE Invoice_nr = 1");
 			data.spInit();
@@ -108,7 +108,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job3TraceAndFailingQueriesGoToTheLog()
+		public void TraceAndFailingQueriesGoToTheLog()
 		{
 			int logged = Log().Length;
 			data.Trace = true;
@@ -119,7 +119,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job4RunsSqlOnTheConnectionItBuilds()
+		public void RunsSqlOnTheConnectionItBuilds()
 		{
 			Assert.Equal("Provider=SQLOLEDB.1;Data Source=localhost;Uid=iserver;Pwd=iserver;Initial Catalog=InterServer;", data.ConnStrOleDb());
 			data.ExecuteNonQueryOleDb("INSERT INTO IS_Buttons (DSC_Button, Price) VALUES ('Cola', 1.75)");
@@ -136,7 +136,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job5SessionOnAComputer()
+		public void SessionOnAComputer()
 		{
 			string invoice = Session("PC5", "45");
 			Assert.Equal(invoice, Scalar(data.InvoiceGetNr("PC5")));
@@ -147,7 +147,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job6ComputersOverview()
+		public void ComputersOverview()
 		{
 			string invoice = Session("PC6", "20");
 			Assert.Equal(1L, Table(data.ComputersSelect()).Select("Computer = 'PC6'")[0]["Counter"]);
@@ -156,7 +156,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job7PrintsAReceiptThroughTheCommandQueue()
+		public void PrintsAReceiptThroughTheCommandQueue()
 		{
 			string invoice = Session("PC7", "30");
 			data.ExecuteNonQueryOleDb(data.InvoicePrint(invoice, "PC7"));
@@ -187,7 +187,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job8ReprintReopensTheInvoiceAndTheBar()
+		public void ReprintReopensTheInvoiceAndTheBar()
 		{
 			string invoice = Session("PC8", "10");
 			data.ExecuteNonQueryOleDb("INSERT INTO IS_Consumption VALUES (" + invoice + ", 0, 2, 'Coffee', 3.00, 5)");
@@ -208,7 +208,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job9OnePrinterServer()
+		public void OnePrinterServer()
 		{
 			data.ForcePrinterServer("PS1");
 			Assert.Equal("PS1 is already Printer Server", data.SetPrinterServer("PS2"));
@@ -224,7 +224,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job10Clients()
+		public void Clients()
 		{
 			data.ExecuteNonQueryOleDb(data.ClientInsert("C10", "O'Brien", "Main Street", "1", "0000AA", "Town", "000", "ob@cafe.example", "1", ""));
 			string id = Table(data.ClientSelect()).Select("DSC_Client = 'O''Brien'")[0]["id"].ToString();
@@ -236,7 +236,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job11MemberCards()
+		public void MemberCards()
 		{
 			Assert.Equal(600, Table(data.MemberCardSelect()).Select("id = 1")[0]["Minutes"]);
 			data.ExecuteNonQueryOleDb(data.ClientInsert("C11", "Card Holder", "", "", "", "", "", "", "", ""));
@@ -257,7 +257,7 @@ namespace IServer.Tests
 		}
 
 		[Fact]
-		public void Job12ReportsForAPeriod()
+		public void ReportsForAPeriod()
 		{
 			long from = DateTime.Now.Ticks;
 			string invoice = Session("PC12", "90");
